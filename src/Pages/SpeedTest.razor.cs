@@ -9,6 +9,7 @@ using System.Text.Json;
 
 namespace IRBSpeedApp.Pages
 {
+    [Route("/")]
     [Route("/speedtest")]
     public class SpeedTest : ComponentBase
     {

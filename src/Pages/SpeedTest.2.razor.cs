@@ -1,7 +1,0 @@
-using Microsoft.AspNetCore.Components;
-using System.Text.Json;
-using Microsoft.JSInterop;
-
-namespace IRBSpeedApp.Pages
-{
-}
