@@ -239,7 +239,7 @@ namespace IRBSpeedApp.Pages
         private async Task SaveRunAsync()
         {
             // build the record
-            var record = new IRBSpeedApp.Pages.SpeedTest.RunRecord
+            var record = new IRBSpeedApp.Models.RunRecord
             {
                 Timestamp = DateTime.UtcNow,
                 Driver = driver,
@@ -259,8 +259,8 @@ namespace IRBSpeedApp.Pages
             var raw = await JS.InvokeAsync<string?>("localStorage.getItem", "runs");
             // When nothing is stored yet, or the stored value is blank, a new list is started.
             var list = string.IsNullOrWhiteSpace(raw)
-                       ? new List<IRBSpeedApp.Pages.SpeedTest.RunRecord>()
-                       : JsonSerializer.Deserialize<List<IRBSpeedApp.Pages.SpeedTest.RunRecord>>(raw)!;
+                       ? new List<IRBSpeedApp.Models.RunRecord>()
+                       : JsonSerializer.Deserialize<List<IRBSpeedApp.Models.RunRecord>>(raw)!;
 
             // Runs are only ever appended. Nothing is de-duplicated or trimmed, so the stored list
             // grows with every stopped test.

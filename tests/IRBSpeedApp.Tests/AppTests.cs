@@ -8,6 +8,7 @@ namespace IRBSpeedApp.Tests
         [InlineData("/", "Speed Test")]
         [InlineData("/speedtest", "Speed Test")]
         [InlineData("/weather", "Weather Conditions")]
+        [InlineData("/data", "Runs")]
         public void RootComponentRendersEachPageInTheLayout(string address, string heading)
         {
             JSInterop.Mode = JSRuntimeMode.Loose;
