@@ -8,6 +8,7 @@ exports.loadScript = (name, globals = {}) => {
     const stored = new Map();
     const context = vm.createContext({
         console,
+        URLSearchParams,
         window: {
             addEventListener: (type, handler) => (listeners[type] ??= new Set()).add(handler),
             removeEventListener: (type, handler) => listeners[type]?.delete(handler),
