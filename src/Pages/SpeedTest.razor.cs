@@ -11,7 +11,7 @@ namespace IRBSpeedApp.Pages
 {
     [Route("/")]
     [Route("/speedtest")]
-    public class SpeedTest : ComponentBase
+    public class SpeedTest : ComponentBase, IAsyncDisposable
     {
         // ── INJECTED SERVICES ───────────────────────────────────────────────────
         [Inject] private NavigationManager Nav { get; set; } = default!;
@@ -44,6 +44,7 @@ namespace IRBSpeedApp.Pages
 
         // ── TEST STATE ─────────────────────────────────────────────────────────
         private bool running;
+        private bool toggling;
         private string saveMessage = "";
         private DotNetObjectReference<SpeedTest>? dotRef;
 
@@ -195,6 +196,10 @@ namespace IRBSpeedApp.Pages
         // ── TOGGLE START/STOP TEST & AUTO‐SAVE ON STOP ────────────────────────
         private async Task ToggleTest()
         {
+            // A press that lands while the previous one is still awaiting is ignored, so a test
+            // is never started or saved twice.
+            if (toggling) return;
+            toggling = true;
             // Any previous message is cleared on every press, so it only shows the result of the
             // latest stop.
             saveMessage = "";
@@ -233,6 +238,14 @@ namespace IRBSpeedApp.Pages
             // The flag flips only after the awaited calls above have finished. Until then, the
             // button keeps its old label and colour.
             running = !running;
+            toggling = false;
+        }
+
+        // Leaving the page while a test runs stops the watchers and releases the reference.
+        public async ValueTask DisposeAsync()
+        {
+            if (running) await JS.InvokeVoidAsync("stopTracking");
+            dotRef?.Dispose();
         }
 
         // ── SAVE RUN TO LOCALSTORAGE ("runs") ───────────────────────────────────

@@ -46,6 +46,14 @@ namespace IRBSpeedApp.Tests
         }
 
         [Fact]
+        public async Task LeavingWhileRunningStopsTracking()
+        {
+            Render<SpeedTest>().Find("button").Click();
+            await DisposeComponentsAsync();
+            JSInterop.VerifyInvoke("stopTracking");
+        }
+
+        [Fact]
         public async Task SpeedIsRoundedAndTopSpeedKeepsThePeak()
         {
             var page = Render<SpeedTest>();
