@@ -47,10 +47,7 @@ namespace IRBSpeedApp.Pages
             Foggy
         }
         private Chop chop = Chop.None;
-        /// <summary>
-        /// 0 is Sunny, the first DayType member.
-        /// </summary>
-        private DayType dayType = 0;
+        private DayType dayType = DayType.Sunny;
         private double airTemp = 0;
         private double waterTemp = 0;
         private double waveHeight = 0;
