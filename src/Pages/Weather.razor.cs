@@ -19,7 +19,7 @@ namespace IRBSpeedApp.Pages
         private double longitude = 0;
 
         private double windSpeed = 0;
-        private windDir WindDir = windDir.N;
+        private windDir windDirection = windDir.N;
 
         private enum windDir
         {
@@ -101,7 +101,7 @@ namespace IRBSpeedApp.Pages
             }
 
             AddNumberField(builder, 30, "Wind Speed (km/h)", windSpeed, value => windSpeed = value, () => windSpeed);
-            AddSelectField(builder, 31, "Wind Direction", WindDir, value => WindDir = value, () => WindDir);
+            AddSelectField(builder, 31, "Wind Direction", windDirection, value => windDirection = value, () => windDirection);
             AddSelectField(builder, 32, "Chop", chop, value => chop = value, () => chop);
             AddSelectField(builder, 33, "Type of Day", dayType, value => dayType = value, () => dayType);
             AddNumberField(builder, 34, "Air Temp (°C)", airTemp, value => airTemp = value, () => airTemp);
@@ -224,7 +224,7 @@ namespace IRBSpeedApp.Pages
                 // which rounds to 4 (S). 350° gives 7.78, which rounds to 8, and % 8 turns that
                 // into 0 (N). A negative reading could leave a negative remainder, and Clamp then
                 // pins it to N.
-                WindDir = (windDir)Clamp((int)Round(deg / 45.0) % 8, 0, 7);
+                windDirection = (windDir)Clamp((int)Round(deg / 45.0) % 8, 0, 7);
 
                 // Needed because this runs outside an event handler on first render, so Blazor
                 // would not re-render on its own.
